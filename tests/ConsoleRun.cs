@@ -1,0 +1,86 @@
+namespace SharpMud.Server.App.Console.Tests
+{
+    using System ;
+    using System.Diagnostics ;
+    using System.IO ;
+    using System.Text ;
+    using System.Threading ;
+
+    /// <summary>
+    /// Runs the built console program under Mono as a process, from the tests' folder, and keeps
+    /// what it prints.
+    /// </summary>
+    public class ConsoleRun : IDisposable
+    {
+        /// <summary>
+        /// The arguments that name the stand-in server application.
+        /// </summary>
+        public const string StandIn = "-mudlib StandInMudlib.dll SharpMud.StandIn.Mudlib" ;
+
+        private readonly Process process ;
+        private readonly StringBuilder output = new StringBuilder () ;
+
+        /// <summary>
+        /// Starts the program with the given command line.
+        /// </summary>
+        public ConsoleRun (string arguments)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory ;
+            ProcessStartInfo startInfo = new ProcessStartInfo ("mono", "SharpMud.Server.App.Console.exe " + arguments) ;
+            startInfo.WorkingDirectory = folder ;
+            startInfo.UseShellExecute = false ;
+            startInfo.RedirectStandardOutput = true ;
+            process = Process.Start (startInfo) ;
+            process.OutputDataReceived += delegate (object sender, DataReceivedEventArgs e)
+            {
+                lock (output)
+                {
+                    output.AppendLine (e.Data) ;
+                }
+            } ;
+            process.BeginOutputReadLine () ;
+        }
+
+        /// <summary>
+        /// What the program has printed so far.
+        /// </summary>
+        public string Output
+        {
+            get
+            {
+                lock (output)
+                {
+                    return output.ToString () ;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Waits up to 30 seconds for the program to print the text.
+        /// </summary>
+        public bool WaitFor (string text)
+        {
+            for (int i = 0 ; i < 300 && !Output.Contains (text) ; i++)
+                Thread.Sleep (100) ;
+            return Output.Contains (text) ;
+        }
+
+        /// <summary>
+        /// Waits up to 30 seconds for the program to end.
+        /// </summary>
+        public bool WaitForExit ()
+        {
+            return process.WaitForExit (30000) ;
+        }
+
+        /// <summary>
+        /// Ends the program if it still runs.
+        /// </summary>
+        public void Dispose ()
+        {
+            if (!process.HasExited)
+                process.Kill () ;
+            process.WaitForExit () ;
+        }
+    }
+}
