@@ -131,6 +131,14 @@ namespace SharpMud.Server.App
         protected abstract void OnDispose () ;
 
         /// <summary>
+        /// Gives no lease, so that a handle published through remoting lives as long as its host.
+        /// </summary>
+        public override object InitializeLifetimeService ()
+        {
+            return null ;
+        }
+
+        /// <summary>
         /// Gives the path of the file in <paramref name="folder"/> whose name matches
         /// <paramref name="fileName"/> regardless of case, else the folder joined with the name.
         /// </summary>

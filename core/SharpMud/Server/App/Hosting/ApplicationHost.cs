@@ -1,6 +1,11 @@
 namespace SharpMud.Server.App.Hosting
 {
     using System ;
+    using System.Runtime.Remoting ;
+    using System.Runtime.Remoting.Channels ;
+    using System.Runtime.Remoting.Channels.Http ;
+    using System.Runtime.Remoting.Channels.Ipc ;
+    using System.Runtime.Remoting.Channels.Tcp ;
     using System.Threading ;
     using log4net ;
 
@@ -42,12 +47,40 @@ namespace SharpMud.Server.App.Hosting
         }
 
         /// <summary>
-        /// Loads the configured server application as AppExecHandle.
+        /// Loads the configured server application as AppExecHandle and, when the configuration has
+        /// a remoting point, publishes it there for the life of the host.
         /// </summary>
         public void Initialize ()
         {
             log.Info ("Loading " + configuration.ServerAppLocation.Type + " from " + configuration.ServerAppLocation.Assembly) ;
             AppExecHandle = (IAppExecutionHandle) configuration.ServerAppLocation.CreateInstance () ;
+
+            Uri remotingPoint = configuration.RemotingPointUri ;
+            if (remotingPoint == null)
+                return ;
+
+            IChannel channel ;
+            switch (remotingPoint.Scheme.ToLower ())
+            {
+                case "http":
+                    channel = new HttpChannel (remotingPoint.Port) ;
+                    break ;
+
+                case "tcp":
+                    channel = new TcpChannel (remotingPoint.Port) ;
+                    break ;
+
+                case "ipc":
+                    channel = new IpcChannel (remotingPoint.Host) ;
+                    break ;
+
+                default:
+                    throw new InvalidOperationException ("Unknown remoting protocol: " + remotingPoint.Scheme) ;
+            }
+
+            ChannelServices.RegisterChannel (channel, false) ;
+            RemotingServices.Marshal ((MarshalByRefObject) AppExecHandle, remotingPoint.AbsolutePath.TrimStart ('/'), typeof (IAppExecutionHandle)) ;
+            log.Info ("Published at " + remotingPoint) ;
         }
 
         /// <summary>

@@ -8,15 +8,22 @@ namespace SharpMud.Server.App.Hosting
     /// </summary>
     public class ApplicationHostConfiguration
     {
+        private string remotingPoint ;
+
         /// <summary>
         /// The server application's assembly and type.
         /// </summary>
         public AssembliedTypeLocation ServerAppLocation { get ; set ; }
 
         /// <summary>
-        /// The remoting point as given, such as "tcp://localhost:8085/SharpMud"; null for none.
+        /// The remoting point as given, such as "tcp://localhost:8085/SharpMud"; "none", in any case,
+        /// leaves it null.
         /// </summary>
-        public string RemotingPoint { get ; set ; }
+        public string RemotingPoint
+        {
+            get { return remotingPoint ; }
+            set { remotingPoint = (value != null && value.ToLower () == "none") ? null : value ; }
+        }
 
         /// <summary>
         /// The remoting point as a Uri, or null when there is none.
