@@ -4,7 +4,7 @@ namespace SharpMud.Server.App.Console.Tests
 
     public class RemoteControlTests
     {
-        internal const string Post = "tcp://localhost:48597/SharpMudTest" ;
+        private const string Post = "tcp://localhost:48597/SharpMudTest" ;
 
         [Fact]
         public void ConnectControlsTheHostPublishedWithPost ()
