@@ -8,7 +8,7 @@ namespace SharpMud.Server.App.Console.Tests
 
     /// <summary>
     /// Runs the built console program under Mono as a process, from the tests' folder, and keeps
-    /// what it prints.
+    /// what it prints to standard output and error.
     /// </summary>
     public class ConsoleRun : IDisposable
     {
@@ -30,15 +30,19 @@ namespace SharpMud.Server.App.Console.Tests
             startInfo.WorkingDirectory = folder ;
             startInfo.UseShellExecute = false ;
             startInfo.RedirectStandardOutput = true ;
+            startInfo.RedirectStandardError = true ;
             process = Process.Start (startInfo) ;
-            process.OutputDataReceived += delegate (object sender, DataReceivedEventArgs e)
+            DataReceivedEventHandler keep = delegate (object sender, DataReceivedEventArgs e)
             {
                 lock (output)
                 {
                     output.AppendLine (e.Data) ;
                 }
             } ;
+            process.OutputDataReceived += keep ;
+            process.ErrorDataReceived += keep ;
             process.BeginOutputReadLine () ;
+            process.BeginErrorReadLine () ;
         }
 
         /// <summary>
@@ -66,11 +70,14 @@ namespace SharpMud.Server.App.Console.Tests
         }
 
         /// <summary>
-        /// Waits up to 30 seconds for the program to end.
+        /// Waits up to 30 seconds for the program to end, then for the rest of its output.
         /// </summary>
         public bool WaitForExit ()
         {
-            return process.WaitForExit (30000) ;
+            if (!process.WaitForExit (30000))
+                return false ;
+            process.WaitForExit () ;
+            return true ;
         }
 
         /// <summary>

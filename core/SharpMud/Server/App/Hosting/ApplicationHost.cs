@@ -1,6 +1,7 @@
 namespace SharpMud.Server.App.Hosting
 {
     using System ;
+    using System.IO ;
     using System.Runtime.Remoting ;
     using System.Runtime.Remoting.Channels ;
     using System.Runtime.Remoting.Channels.Http ;
@@ -17,6 +18,9 @@ namespace SharpMud.Server.App.Hosting
         private static readonly ILog log = LogManager.GetLogger ("SharpMud.Server.App.Hosting") ;
 
         private ApplicationHostConfiguration configuration ;
+
+        // Locked while this host runs; the lock ends with the process.
+        private FileStream hostLock ;
 
         /// <summary>
         /// Makes a host with no configuration loaded.
@@ -48,10 +52,23 @@ namespace SharpMud.Server.App.Hosting
 
         /// <summary>
         /// Loads the configured server application as AppExecHandle and, when the configuration has
-        /// a remoting point, publishes it there for the life of the host.
+        /// a remoting point, publishes it there for the life of the host. Throws
+        /// HostAlreadyPresentException, before anything is loaded, when another process of this
+        /// machine runs a host.
         /// </summary>
         public void Initialize ()
         {
+            hostLock = new FileStream (Path.Combine (Path.GetTempPath (), "SharpMud.Server.App.Host.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite) ;
+            try
+            {
+                hostLock.Lock (0, 1) ;
+            }
+            catch (IOException)
+            {
+                hostLock.Close () ;
+                throw new HostAlreadyPresentException () ;
+            }
+
             log.Info ("Loading " + configuration.ServerAppLocation.Type + " from " + configuration.ServerAppLocation.Assembly) ;
             AppExecHandle = (IAppExecutionHandle) configuration.ServerAppLocation.CreateInstance () ;
 
@@ -84,12 +101,14 @@ namespace SharpMud.Server.App.Hosting
         }
 
         /// <summary>
-        /// Blocks until the server application is stopping or stopped.
+        /// Blocks until the server application is stopping or stopped, then a second more, so that
+        /// remote monitors, which poll every 500 ms, see the stop before the host's process ends.
         /// </summary>
         public void WaitForServerStop ()
         {
             while (AppExecHandle.Status != AppStatus.Stopping && AppExecHandle.Status != AppStatus.Stopped)
                 Thread.Sleep (200) ;
+            Thread.Sleep (1000) ;
         }
     }
 }
