@@ -19,15 +19,8 @@ namespace SharpMud.Server.App.Hosting
 
         private ApplicationHostConfiguration configuration ;
 
-        // Locked while this host runs; the lock ends with the process.
+        // Locked, and kept from collection, while this host runs; the lock ends with the process.
         private FileStream hostLock ;
-
-        /// <summary>
-        /// Makes a host with no configuration loaded.
-        /// </summary>
-        public ApplicationHost ()
-        {
-        }
 
         /// <summary>
         /// The folder that the program runs from, where its configuration files are looked for.
