@@ -122,9 +122,9 @@ namespace SharpMud.Server.App.Console
 
             AppHost.AppExecHandle.Start () ;
 
-            // Marks the main thread as background so the process can exit once only host threads
-            // remain. Must be set before the blocking wait.
-            Thread.CurrentThread.IsBackground = true;
+            // Keeps the main thread in the foreground, so the process stays up until the Stop and
+            // Dispose below have run, even once the host's own threads have ended.
+            Thread.CurrentThread.IsBackground = false;
 
             AppHost.WaitForServerStop();
 
@@ -320,8 +320,14 @@ namespace SharpMud.Server.App.Console
                 readerSettings.XmlResolver = null ;
                 // Replaces the empty configuration made above; only the deserialized file's values
                 // are used from here on.
-                appHostConfig = (ApplicationHostConfiguration) configSerializer.Deserialize (XmlReader.Create (configurationFileStream, readerSettings));
-                configurationFileStream.Close ();
+                try
+                {
+                    appHostConfig = (ApplicationHostConfiguration) configSerializer.Deserialize (XmlReader.Create (configurationFileStream, readerSettings));
+                }
+                finally
+                {
+                    configurationFileStream.Close ();
+                }
                 Console.Write ("DONE.");
             }
 
