@@ -31,11 +31,11 @@ namespace SharpMud.Server.App.Console
         /// </summary>
         static MainModule()
         {
-            ILayout patterLayout = new PatternLayout("%-5level| %logger{1}> %message%newline");
+            ILayout patternLayout = new PatternLayout("%-5level| %logger{1}> %message%newline");
 
 
             ConsoleAppender consoleAppender = new ConsoleAppender();
-            consoleAppender.Layout = patterLayout;
+            consoleAppender.Layout = patternLayout;
             // BasicConfigurator attaches the appender to the root logger, so every logger writes
             // to the console.
             BasicConfigurator.Configure(consoleAppender);
